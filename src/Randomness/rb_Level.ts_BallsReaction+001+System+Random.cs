@@ -1,0 +1,23 @@
+namespace Randomness
+{
+    using System;
+    
+    /// <summary>
+    /// Static holder, so every caller shares one Random and one counter for the whole AppDomain.
+    /// </summary>
+    internal static class RandomSource
+    {
+        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static readonly System.Random Generator;
+        
+        [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
+        internal static int Counter;
+        
+        static RandomSource()
+        {
+            // One instance avoids identical sequences from clock-seeded Randoms created close
+            // together; System.Random is not thread-safe, so concurrent callers must synchronize.
+            RandomSource.Generator = new System.Random();
+        }
+    }
+}
