@@ -8,7 +8,7 @@ using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
 using Microsoft.FSharp.Core.CompilerServices;
-using PriorityQueue;
+using static PriorityQueue;
 
 /// <summary>
 /// Grid rules for the planner: cells, positions, box and agent state, action generation and plan
@@ -210,6 +210,82 @@ public static class Planning
     public static IEnumerable<Action> generate_plan(Node node)
     {
         return new PlanEnumerator(node, null, null, null, null, null, null, 0, null);
+    }
+
+    /// <summary>
+    /// The main search's heuristic: for every goal, the Manhattan distance to the nearest box of
+    /// its letter, summed.
+    /// </summary>
+    public static int heuristic(LevelState lvl)
+    {
+        int sum = 0;
+        foreach (Tuple<Position, char> goal in lvl.goalSet)
+        {
+            int nearest = int.MaxValue;
+            foreach (Tuple<Position, char> box in SetModule.Filter<Tuple<Position, char>>(new MatchesGoalLetter(goal), lvl.boxSet))
+            {
+                nearest = Math.Min(nearest, box.Item1.dist_to(goal.Item1));
+            }
+            sum += nearest;
+        }
+        return sum;
+    }
+
+    /// <summary>
+    /// True when every goal holds a box of its letter and every agent goal holds its agent.
+    /// </summary>
+    public static bool is_goal_state(LevelState lvl)
+    {
+        foreach (Tuple<Position, char> goal in lvl.goalSet)
+        {
+            if (!lvl.boxSet.Contains(goal))
+            {
+                return false;
+            }
+        }
+        foreach (Tuple<Position, int> agentGoal in lvl.agentGoalList)
+        {
+            if (!ListModule.Contains<Tuple<Position, int>>(agentGoal, lvl.agentList))
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// A* from lvl, every node scored f = strategy(g, heuristic(state)). Returns the first node
+    /// taken off the open set whose state passes is_goal_state; generate_plan gives its actions.
+    /// When the open set runs empty, Dequeue throws.
+    /// </summary>
+    public static Node astar(FSharpFunc<Tuple<int, int>, int> strategy, FSharpFunc<LevelState, int> heuristic, LevelState lvl)
+    {
+        BucketQueue<Node> openset = new BucketQueue<Node>();
+        HashSet<LevelState> closedset = new HashSet<LevelState>();
+        Dictionary<LevelState, int> g_scores = new Dictionary<LevelState, int>();
+        int f = strategy.Invoke(new Tuple<int, int>(0, heuristic.Invoke(lvl)));
+        openset.Enqueue(f, new Node(lvl, null, 0, f));
+        g_scores[lvl] = 0;
+        while (true)
+        {
+            Node current = openset.Dequeue();
+            if (is_goal_state(current.level))
+            {
+                return current;
+            }
+            closedset.Add(current.level);
+            CreateNode createNode = new CreateNode(strategy, heuristic, current);
+            EnqueueNode enqueue = new EnqueueNode(openset);
+            foreach (int agent in ListModule.Map<Tuple<Position, int>, int>(new GetAgentNumber(), current.level.agentList))
+            {
+                IEnumerable<Tuple<bool, int, int, LevelState, Action>> relaxed = SeqModule.Filter(new ShouldRelax(), SeqModule.Map(new ScoreCandidate(g_scores, current), SeqModule.Filter(new NotInClosedSet(closedset), neighbor_states(agent, current))));
+                foreach (Tuple<bool, int, int, LevelState, Action> candidate in SeqModule.ToList(relaxed))
+                {
+                    g_scores[candidate.Item4] = candidate.Item2;
+                    enqueue.Invoke(createNode.Invoke(candidate));
+                }
+            }
+        }
     }
 
     /// <summary>
@@ -4407,9 +4483,8 @@ public static class Planning
                     this.current = null;
                     return 0;
                 default:
-                    // Takes the agent's position by list index. This gives the right entry only
-                    // when entry number agent holds that agent.
-                    this.agent_pos = this.node.level.agentList[this.agent].Item1;
+                    // Takes the position of the entry whose id is agent.
+                    this.agent_pos = ListModule.Find(FSharpFunc<Tuple<Position, int>, bool>.FromConverter(a => a.Item2 == this.agent), this.node.level.agentList).Item1;
                     this.@enum = neighbor_cells(this.node.level, this.agent_pos).GetEnumerator();
                     this.pc = 1;
                     break;

@@ -12,6 +12,11 @@ public static class PriorityQueue
 
         internal int count;
 
+        public BucketQueue()
+        {
+            Queue = new SortedList<int, List<T>>();
+        }
+
         public void Enqueue(int key, T value)
         {
             count++;

@@ -3,7 +3,7 @@ using Microsoft.FSharp.Collections;
 using System;
 using System.IO;
 using static Tracker;
-using Planning;
+using static Planning;
 
 /// <summary>
 /// Entry module: reads the level, times only the planning call, then prints every action to stdout

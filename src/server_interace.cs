@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using static Microsoft.FSharp.Collections.SeqModule;
-using Planning;
+using static Planning;
 
 [CompilationMapping(SourceConstructFlags.Module)]
 public static partial class ServerInteraction {
@@ -31,6 +31,26 @@ internal static IEnumerable<string>
       
     yield return line;
   }
+}
+
+/// <summary>
+/// Reads one level from standard input: colour lines (holding a ':') are skipped, the map runs to
+/// a blank line or the end of input. Goal letters come uppercased so that they match box letters.
+/// </summary>
+public static LevelState create_level()
+{
+  var line = Console.ReadLine();
+  while(line != null && line.Contains(':'))
+    line = Console.ReadLine();
+
+  var raw_level = ToList(ReadInputLines(line == null ? null : FSharpOption<string>.Some(line)));
+  var width = ListModule.Max(ListModule.Map(new LineLengthFunc(), raw_level));
+  var grid = Array2DModule.Initialize(raw_level.Length, width, new LevelCellFunc(raw_level));
+  return new LevelState(grid,
+    SetModule.OfSeq(new LowercaseCellSequence(raw_level)),
+    SetModule.OfSeq(new UppercaseCellSequence(raw_level)),
+    ToList(new DigitCellSequence(raw_level)),
+    FSharpList<Tuple<Position, int>>.Empty);
 }
 
 [Serializable]
