@@ -181,11 +181,11 @@ public static partial class PlanningHTN
         }
 
         /// <summary>
-        /// Swaps slot i with a slot drawn from [0, max).
+        /// Swaps slot i with a slot drawn from [i, max], so every ordering is equally likely.
         /// </summary>
         public override T[] Invoke(T[] arr, int i)
         {
-            int j = rnd.Next(max);
+            int j = rnd.Next(i, max + 1);
             T tmp = arr[j];
             arr[j] = arr[i];
             arr[i] = tmp;

@@ -3413,11 +3413,11 @@ public static class Planning
             throw new ArgumentException("cannot compare for equals", "y");
         }
         /// <summary>
-        /// Mixes the state hash with fScore.
+        /// Hashes the state alone, as Equals compares it, so equal nodes hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return (1207 + this.level.GetHashCode()) * 17 + this.fScore;
+            return (1207 + this.level.GetHashCode()) * 17;
         }
         /// <summary>
         /// Orders by fScore alone. Equal f gives 0 whatever the state. f values are costs plus

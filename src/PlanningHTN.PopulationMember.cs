@@ -42,7 +42,8 @@ public static partial class PlanningHTN
 
         public override int GetHashCode()
         {
-            return (1207 + subgoals2.GetHashCode()) * 17 + score.GetHashCode();
+            // Hashes the score alone, as Equals compares it, so equal members hash alike.
+            return score.GetHashCode();
         }
 
         int IComparable.CompareTo(object y)

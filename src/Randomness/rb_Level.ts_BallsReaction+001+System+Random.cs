@@ -16,8 +16,8 @@ namespace Randomness
         static RandomSource()
         {
             // One instance avoids identical sequences from clock-seeded Randoms created close
-            // together; System.Random is not thread-safe, so concurrent callers must synchronize.
-            RandomSource.Generator = new System.Random();
+            // together; Random.Shared is thread-safe, so the parallel crossovers may draw from it.
+            RandomSource.Generator = System.Random.Shared;
         }
     }
 }

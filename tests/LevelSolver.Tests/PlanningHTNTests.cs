@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
@@ -67,6 +68,26 @@ public class PlanningHTNTests
         Assert.Equal(population.Length, next.Length);
         Assert.Equal(next.Select(m => m.Score).OrderBy(s => s), next.Select(m => m.Score));
         Assert.True(next.Head.Score <= population.Head.Score);
+    }
+
+    [Fact]
+    public void ShuffleGivesBothOrdersOfTwoElements()
+    {
+        var orders = Enumerable.Range(0, 100).Select(_ => string.Join(",", PlanningHTN.Shuffle(List(1, 2)))).Distinct();
+
+        Assert.Equal(new[] { "1,2", "2,1" }, orders.OrderBy(o => o));
+    }
+
+    [Fact]
+    public void MembersWithTheSameScoreAreOneInAHashSet()
+    {
+        var start = new Planning.Position(1, 1);
+        var a = Sub(2, 3, 1);
+        var b = Sub(5, 6, 1);
+
+        var set = new HashSet<PlanningHTN.PopulationMember> { new(start, List(a, b), 7), new(start, List(b, a), 7) };
+
+        Assert.Single(set);
     }
 
     [Fact]
