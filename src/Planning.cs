@@ -2139,11 +2139,11 @@ public static class Planning
                 return this.toPos;
             }
         }
-        public Direction(CompassDir compassDir, Position a, Position b)
+        public Direction(CompassDir compassDir, Position from, Position to)
         {
             this.compassDir = compassDir;
-            this.fromPos = a;
-            this.toPos = b;
+            this.fromPos = from;
+            this.toPos = to;
         }
         /// <summary>
         /// Orders by compass, then From, then To.
@@ -3044,26 +3044,21 @@ public static class Planning
         /// </summary>
         public override string ToString()
         {
-            FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>> fSharpFunc;
+            FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>> format;
             if (this is Action.Push)
             {
                 Action.Push push = (Action.Push)this;
-                Direction direction2 = push.item3;
-                Direction direction3 = push.item1;
-                fSharpFunc = PrintfModule.PrintFormatToStringThen<string, FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>>>(new PushFormatter(), new PrintfFormat<FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>>, Unit, string, string, Tuple<CompassDir, CompassDir>>("Push(%O,%O)"));
-                return FSharpFunc<CompassDir, CompassDir>.InvokeFast<string>(new PushFormatPartial(fSharpFunc), direction3.compassDir, direction2.compassDir);
+                format = PrintfModule.PrintFormatToStringThen<string, FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>>>(new PushFormatter(), new PrintfFormat<FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>>, Unit, string, string, Tuple<CompassDir, CompassDir>>("Push(%O,%O)"));
+                return FSharpFunc<CompassDir, CompassDir>.InvokeFast<string>(new PushFormatPartial(format), push.item1.compassDir, push.item3.compassDir);
             }
             if (this is Action.Pull)
             {
                 Action.Pull pull = (Action.Pull)this;
-                Direction direction4 = pull.item3;
-                Direction direction5 = pull.item1;
-                fSharpFunc = PrintfModule.PrintFormatToStringThen<string, FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>>>(new PullFormatter(), new PrintfFormat<FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>>, Unit, string, string, Tuple<CompassDir, CompassDir>>("Pull(%O,%O)"));
-                return FSharpFunc<CompassDir, CompassDir>.InvokeFast<string>(new PullFormatPartial(fSharpFunc), direction5.compassDir, direction4.compassDir);
+                format = PrintfModule.PrintFormatToStringThen<string, FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>>>(new PullFormatter(), new PrintfFormat<FSharpFunc<CompassDir, FSharpFunc<CompassDir, string>>, Unit, string, string, Tuple<CompassDir, CompassDir>>("Pull(%O,%O)"));
+                return FSharpFunc<CompassDir, CompassDir>.InvokeFast<string>(new PullFormatPartial(format), pull.item1.compassDir, pull.item3.compassDir);
             }
             Action.Move move = (Action.Move)this;
-            Direction direction = move.item;
-            return PrintfModule.PrintFormatToStringThen<string, FSharpFunc<CompassDir, string>>(new MoveFormatter(), new PrintfFormat<FSharpFunc<CompassDir, string>, Unit, string, string, CompassDir>("Move(%O)")).Invoke(direction.compassDir);
+            return PrintfModule.PrintFormatToStringThen<string, FSharpFunc<CompassDir, string>>(new MoveFormatter(), new PrintfFormat<FSharpFunc<CompassDir, string>, Unit, string, string, CompassDir>("Move(%O)")).Invoke(move.item.compassDir);
         }
         public bool Equals(Action obj)
         {
@@ -3178,37 +3173,37 @@ public static class Planning
     }
 
     /// <summary>
-    /// Picks the display character for the cell at row a, column b. '+' is a wall, 'X' an agent and
+    /// Picks the display character for the cell at row, column. '+' is a wall, 'X' an agent and
     /// box together, 'A' a box, '0' an agent and ' ' empty. Goals are not drawn.
     /// </summary>
     [Serializable]
     internal class LevelRenderer : OptimizedClosures.FSharpFunc<int, int, char>
     {
-        public LevelState x;
-        internal LevelRenderer(LevelState x)
+        public LevelState level;
+        internal LevelRenderer(LevelState level)
         {
-            this.x = x;
+            this.level = level;
         }
-        public override char Invoke(int a, int b)
+        public override char Invoke(int row, int column)
         {
-            if (this.x.rigidGrid[a, b] is Cell._Wall)
+            if (this.level.rigidGrid[row, column] is Cell._Wall)
             {
                 return '+';
             }
             // The grid is indexed [row, column], but Position takes (x, y), so the arguments are
             // swapped.
-            Position position = new Position(b, a);
-            bool flag = ListModule.Exists<Tuple<Position, int>>(new AgentAtPositionPredicate(position), this.x.agentList);
-            bool flag2 = SetModule.Exists<Tuple<Position, char>>(new BoxAtPositionPredicate(position), this.x.boxSet);
-            if (flag && flag2)
+            Position position = new Position(column, row);
+            bool hasAgent = ListModule.Exists<Tuple<Position, int>>(new AgentAtPositionPredicate(position), this.level.agentList);
+            bool hasBox = SetModule.Exists<Tuple<Position, char>>(new BoxAtPositionPredicate(position), this.level.boxSet);
+            if (hasAgent && hasBox)
             {
                 return 'X';
             }
-            else if (flag2)
+            else if (hasBox)
             {
                 return 'A';
             }
-            else if (flag)
+            else if (hasAgent)
             {
                 return '0';
             }
@@ -3259,11 +3254,11 @@ public static class Planning
     }
 
     [Serializable]
-    internal class CompassFormatOne : FSharpFunc<CompassDir, string>
+    internal class PushFormatRest : FSharpFunc<CompassDir, string>
     {
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         public FSharpFunc<CompassDir, string> clo2;
-        internal CompassFormatOne(FSharpFunc<CompassDir, string> clo2)
+        internal PushFormatRest(FSharpFunc<CompassDir, string> clo2)
         {
             this.clo2 = clo2;
         }
@@ -3289,7 +3284,7 @@ public static class Planning
         public override FSharpFunc<CompassDir, string> Invoke(CompassDir arg10)
         {
             FSharpFunc<CompassDir, string> clo2 = this.clo1.Invoke(arg10);
-            return new CompassFormatOne(clo2);
+            return new PushFormatRest(clo2);
         }
     }
 
@@ -3306,11 +3301,11 @@ public static class Planning
     }
 
     [Serializable]
-    internal class CompassFormatTwo : FSharpFunc<CompassDir, string>
+    internal class PullFormatRest : FSharpFunc<CompassDir, string>
     {
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         public FSharpFunc<CompassDir, string> clo2;
-        internal CompassFormatTwo(FSharpFunc<CompassDir, string> clo2)
+        internal PullFormatRest(FSharpFunc<CompassDir, string> clo2)
         {
             this.clo2 = clo2;
         }
@@ -3336,7 +3331,7 @@ public static class Planning
         public override FSharpFunc<CompassDir, string> Invoke(CompassDir arg10)
         {
             FSharpFunc<CompassDir, string> clo2 = this.clo1.Invoke(arg10);
-            return new CompassFormatTwo(clo2);
+            return new PullFormatRest(clo2);
         }
     }
 
@@ -3681,11 +3676,11 @@ public static class Planning
     }
 
     [Serializable]
-    internal class PositionFormatOne : FSharpFunc<Position, string>
+    internal class PositionFormatRest : FSharpFunc<Position, string>
     {
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
         public FSharpFunc<Position, string> clo2;
-        internal PositionFormatOne(FSharpFunc<Position, string> clo2)
+        internal PositionFormatRest(FSharpFunc<Position, string> clo2)
         {
             this.clo2 = clo2;
         }
@@ -3707,7 +3702,7 @@ public static class Planning
         public override FSharpFunc<Position, string> Invoke(Position arg10)
         {
             FSharpFunc<Position, string> clo2 = this.clo1.Invoke(arg10);
-            return new PositionFormatOne(clo2);
+            return new PositionFormatRest(clo2);
         }
     }
 

@@ -153,7 +153,7 @@ public static partial class PlanningHTN
     /// and returns the ordering picked by find_seed_state_to_start_ga. With zero or one subgoal the
     /// unordered list is returned as it is.
     /// </summary>
-    public static FSharpList<SubGoal> subgoals3(Lvl lvl)
+    public static FSharpList<SubGoal> ordered_subgoals(Lvl lvl)
     {
         Planning.Position agent_pos = lvl.agentList.Head.Item1;
         FSharpList<SubGoal> subgoals = SeqModule.ToList(SeqModule.Map(new SubGoalMapper(lvl), lvl.goalSet));
@@ -161,7 +161,7 @@ public static partial class PlanningHTN
         {
             FSharpList<PopulationMember> population = ListModule.SortBy(new PopulationScoreSelector(), SeqModule.ToList(new PopulationSequence(lvl, agent_pos, subgoals, 0, null, 0, null)));
             Tuple<int, PopulationMember> seed = find_seed_state_to_start_ga(lvl, population);
-            return seed.Item2.subgoals2;
+            return seed.Item2.subgoals;
         }
         return subgoals;
     }
@@ -283,8 +283,8 @@ public static partial class PlanningHTN
             // is sorted best first. Example: 250 members with 0.1 gives an index in 0..24.
             int mateIndex = (int)(population.Length * mating_pop_percent * rnd.NextDouble());
             Tuple<PopulationMember, PopulationMember> children = crossover(lvl, mother, population[mateIndex]);
-            FSharpList<SubGoal> first = maybe_mutate<SubGoal>(mutation_percent, children.Item1.subgoals2);
-            FSharpList<SubGoal> second = maybe_mutate<SubGoal>(mutation_percent, children.Item2.subgoals2);
+            FSharpList<SubGoal> first = maybe_mutate<SubGoal>(mutation_percent, children.Item1.subgoals);
+            FSharpList<SubGoal> second = maybe_mutate<SubGoal>(mutation_percent, children.Item2.subgoals);
             // Both children keep the mother's start position and are scored again after any
             // mutation.
             return FSharpList<PopulationMember>.Cons(
@@ -695,15 +695,15 @@ public static partial class PlanningHTN
     internal sealed class CharListPermutations : GeneratedSequenceBase<FSharpList<char>>
     {
         public FSharpList<FSharpList<Tuple<Planning.Position, char>>> perms;
-        public FSharpList<Tuple<Planning.Position, char>> p1;
+        public FSharpList<Tuple<Planning.Position, char>> permutation;
         public IEnumerator<FSharpList<Tuple<Planning.Position, char>>> enumerator;
         public int pc;
         public FSharpList<char> current;
 
-        public CharListPermutations(FSharpList<FSharpList<Tuple<Planning.Position, char>>> perms, FSharpList<Tuple<Planning.Position, char>> p1, IEnumerator<FSharpList<Tuple<Planning.Position, char>>> enumerator, int pc, FSharpList<char> current)
+        public CharListPermutations(FSharpList<FSharpList<Tuple<Planning.Position, char>>> perms, FSharpList<Tuple<Planning.Position, char>> permutation, IEnumerator<FSharpList<Tuple<Planning.Position, char>>> enumerator, int pc, FSharpList<char> current)
         {
             this.perms = perms;
-            this.p1 = p1;
+            this.permutation = permutation;
             this.enumerator = enumerator;
             this.pc = pc;
             this.current = current;
@@ -725,7 +725,7 @@ public static partial class PlanningHTN
                 case 1:
                     return Finish();
                 case 2:
-                    p1 = null;
+                    permutation = null;
                     break;
                 case 3:
                     current = null;
@@ -737,9 +737,9 @@ public static partial class PlanningHTN
             }
             if (enumerator.MoveNext())
             {
-                p1 = enumerator.Current;
+                permutation = enumerator.Current;
                 pc = 2;
-                current = SeqModule.ToList(new BoxCharSequence(p1, null, null, 0, '\0'));
+                current = SeqModule.ToList(new BoxCharSequence(permutation, null, null, 0, '\0'));
                 return 1;
             }
             return Finish();
@@ -903,16 +903,16 @@ public static partial class PlanningHTN
 
     internal sealed class GoalCharSequence : GeneratedSequenceBase<char>
     {
-        public FSharpList<Tuple<Planning.Position, char>> p1;
-        public Tuple<Planning.Position, char> p2;
+        public FSharpList<Tuple<Planning.Position, char>> goalList;
+        public Tuple<Planning.Position, char> currentGoal;
         public IEnumerator<Tuple<Planning.Position, char>> enumerator;
         public int pc;
         public char current;
 
-        public GoalCharSequence(FSharpList<Tuple<Planning.Position, char>> p1, Tuple<Planning.Position, char> p2, IEnumerator<Tuple<Planning.Position, char>> enumerator, int pc, char current)
+        public GoalCharSequence(FSharpList<Tuple<Planning.Position, char>> goalList, Tuple<Planning.Position, char> currentGoal, IEnumerator<Tuple<Planning.Position, char>> enumerator, int pc, char current)
         {
-            this.p1 = p1;
-            this.p2 = p2;
+            this.goalList = goalList;
+            this.currentGoal = currentGoal;
             this.enumerator = enumerator;
             this.pc = pc;
             this.current = current;
@@ -934,21 +934,21 @@ public static partial class PlanningHTN
                 case 1:
                     return Finish();
                 case 2:
-                    p2 = null;
+                    currentGoal = null;
                     break;
                 case 3:
                     current = '\0';
                     return 0;
                 default:
-                    enumerator = ((IEnumerable<Tuple<Planning.Position, char>>)p1).GetEnumerator();
+                    enumerator = ((IEnumerable<Tuple<Planning.Position, char>>)goalList).GetEnumerator();
                     pc = 1;
                     break;
             }
             if (enumerator.MoveNext())
             {
-                p2 = enumerator.Current;
+                currentGoal = enumerator.Current;
                 pc = 2;
-                current = p2.Item2;
+                current = currentGoal.Item2;
                 return 1;
             }
             return Finish();
@@ -983,22 +983,22 @@ public static partial class PlanningHTN
 
         public override IEnumerator<char> GetFreshEnumerator()
         {
-            return new GoalCharSequence(p1, null, null, 0, '\0');
+            return new GoalCharSequence(goalList, null, null, 0, '\0');
         }
     }
 
     internal sealed class GoalCharListPermutations : GeneratedSequenceBase<FSharpList<char>>
     {
         public FSharpList<FSharpList<Tuple<Planning.Position, char>>> perms;
-        public FSharpList<Tuple<Planning.Position, char>> p1;
+        public FSharpList<Tuple<Planning.Position, char>> permutation;
         public IEnumerator<FSharpList<Tuple<Planning.Position, char>>> enumerator;
         public int pc;
         public FSharpList<char> current;
 
-        public GoalCharListPermutations(FSharpList<FSharpList<Tuple<Planning.Position, char>>> perms, FSharpList<Tuple<Planning.Position, char>> p1, IEnumerator<FSharpList<Tuple<Planning.Position, char>>> enumerator, int pc, FSharpList<char> current)
+        public GoalCharListPermutations(FSharpList<FSharpList<Tuple<Planning.Position, char>>> perms, FSharpList<Tuple<Planning.Position, char>> permutation, IEnumerator<FSharpList<Tuple<Planning.Position, char>>> enumerator, int pc, FSharpList<char> current)
         {
             this.perms = perms;
-            this.p1 = p1;
+            this.permutation = permutation;
             this.enumerator = enumerator;
             this.pc = pc;
             this.current = current;
@@ -1020,7 +1020,7 @@ public static partial class PlanningHTN
                 case 1:
                     return Finish();
                 case 2:
-                    p1 = null;
+                    permutation = null;
                     break;
                 case 3:
                     current = null;
@@ -1032,9 +1032,9 @@ public static partial class PlanningHTN
             }
             if (enumerator.MoveNext())
             {
-                p1 = enumerator.Current;
+                permutation = enumerator.Current;
                 pc = 2;
-                current = SeqModule.ToList(new GoalCharSequence(p1, null, null, 0, '\0'));
+                current = SeqModule.ToList(new GoalCharSequence(permutation, null, null, 0, '\0'));
                 return 1;
             }
             return Finish();

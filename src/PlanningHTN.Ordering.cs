@@ -14,7 +14,7 @@ public static partial class PlanningHTN
     /// </summary>
     public static IEnumerable<Planning.Action> complete_level(FSharpFunc<Tuple<int, int>, int> strategy, Lvl lvl)
     {
-        FSharpList<SubGoal> subgoals = subgoals3(lvl);
+        FSharpList<SubGoal> subgoals = ordered_subgoals(lvl);
         Lvl start = new Lvl(lvl.rigidGrid, SetModule.Empty<Tuple<Planning.Position, char>>(), lvl.boxSet, lvl.agentList, lvl.agentGoalList);
         IEnumerable<Planning.Node> nodes = new NodeSearchFunc(strategy, subgoals).Invoke(subgoals, start);
         return SeqModule.ToList(SeqModule.Collect<Planning.Node, IEnumerable<Planning.Action>, Planning.Action>(new PlanFromNode(), nodes));
@@ -62,9 +62,9 @@ public static partial class PlanningHTN
     /// </summary>
     public static Tuple<PopulationMember, PopulationMember> crossover(Lvl lvl, PopulationMember mother, PopulationMember father)
     {
-        int cut = (int)(rnd.NextDouble() * mother.subgoals2.Length);
-        FSharpList<SubGoal> first = Child(cut, mother.subgoals2, father.subgoals2);
-        FSharpList<SubGoal> second = Child(cut, father.subgoals2, mother.subgoals2);
+        int cut = (int)(rnd.NextDouble() * mother.subgoals.Length);
+        FSharpList<SubGoal> first = Child(cut, mother.subgoals, father.subgoals);
+        FSharpList<SubGoal> second = Child(cut, father.subgoals, mother.subgoals);
         return new Tuple<PopulationMember, PopulationMember>(
             new PopulationMember(mother.startPosition, first, score(lvl, mother.startPosition, first)),
             new PopulationMember(mother.startPosition, second, score(lvl, mother.startPosition, second)));

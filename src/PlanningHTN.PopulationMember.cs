@@ -13,17 +13,17 @@ public static partial class PlanningHTN
     public sealed class PopulationMember : IComparable
     {
         internal Planning.Position startPosition;
-        internal FSharpList<SubGoal> subgoals2;
+        internal FSharpList<SubGoal> subgoals;
         internal int score;
 
         public Planning.Position AgentStartPos { get { return startPosition; } }
-        public FSharpList<SubGoal> SubGoals { get { return subgoals2; } }
+        public FSharpList<SubGoal> SubGoals { get { return subgoals; } }
         public int Score { get { return score; } }
 
-        public PopulationMember(Planning.Position agentStartPos, FSharpList<SubGoal> populationMember, int score)
+        public PopulationMember(Planning.Position agentStartPos, FSharpList<SubGoal> subgoals, int score)
         {
             this.startPosition = agentStartPos;
-            this.subgoals2 = populationMember;
+            this.subgoals = subgoals;
             this.score = score;
         }
 
