@@ -1313,8 +1313,8 @@ public static class Planning
             }
         }
         /// <summary>
-        /// Case tag, fixed by each subtype's constructor: Empty 0, Goal 1, Box 2, Agent 3. Other
-        /// code tests these numbers directly (Tag == 0 for Empty, 2 for Box, 3 for Agent), so the
+        /// Case tag, fixed by each subtype's constructor: Empty 0, Goal 1, Box 2, Agent 3. The
+        /// switches in this type and in neighbor_states test these numbers directly, so the
         /// numbering must not change.
         /// </summary>
         [global::System.Diagnostics.DebuggerBrowsable(global::System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -3807,7 +3807,7 @@ public static class Planning
                 this.matchValue = get_cell(this.lvl_state, this.new_pos);
                 // Only an Empty cell accepts the box. Walls (None), boxes, agents and the unused
                 // Goal case all block the push.
-                if (this.matchValue != null && this.matchValue.Value.Tag == 0)
+                if (this.matchValue != null && this.matchValue.Value.IsEmpty)
                 {
                     this.pc = 1;
                     // The agent's step runs from agent_pos into box_pos, labelled with the box's
@@ -3852,8 +3852,8 @@ public static class Planning
     }
 
     /// <summary>
-    /// Last push candidate when the box is north or south: keep pushing the same way. Tag 2 is
-    /// North, so a box north of the agent moves to y - 1, and otherwise to y + 1.
+    /// Last push candidate when the box is north or south: keep pushing the same way. A box
+    /// north of the agent moves to y - 1, and otherwise to y + 1.
     /// </summary>
     [Serializable]
     internal class VerticalPushes : FSharpFunc<Unit, IEnumerable<Action>>
@@ -3873,7 +3873,7 @@ public static class Planning
         }
         public override IEnumerable<Action> Invoke(Unit unitVar)
         {
-            if (this.box_relative_to_agent.Tag == 2)
+            if (this.box_relative_to_agent.IsNorth)
             {
                 return PushInDirection(this.agent_pos, this.box_pos, this.box, this.lvl_state, this.box_relative_to_agent, CompassDir.North, new Position(0, -1));
             }
@@ -3910,8 +3910,8 @@ public static class Planning
     }
 
     /// <summary>
-    /// Last push candidate when the box is west or east: keep pushing the same way. Tag 0 is West,
-    /// giving offset -1, and otherwise East with +1. The direction reused is the box's own.
+    /// Last push candidate when the box is west or east: keep pushing the same way. West gives
+    /// offset -1, and otherwise East +1. The direction reused is the box's own.
     /// </summary>
     [Serializable]
     internal class HorizontalPushes : FSharpFunc<Unit, IEnumerable<Action>>
@@ -3931,7 +3931,7 @@ public static class Planning
         }
         public override IEnumerable<Action> Invoke(Unit unitVar)
         {
-            if (this.box_relative_to_agent.Tag == 0)
+            if (this.box_relative_to_agent.IsWest)
             {
                 return PushInDirection(this.agent_pos, this.box_pos, this.box, this.lvl_state, this.box_relative_to_agent, this.box_relative_to_agent, new Position(-1, 0));
             }
@@ -4110,13 +4110,13 @@ public static class Planning
                 this.matchValue = get_cell(this.lvl_state, this.new_pos);
                 this.pc = 1;
                 IEnumerable<Action> actions;
-                if (this.matchValue != null && this.matchValue.Value.Tag == 0)
+                if (this.matchValue != null && this.matchValue.Value.IsEmpty)
                 {
                     // The box's step goes from box_pos into the agent's old cell and is labelled
                     // with the box's direction from the agent.
                     actions = SeqModule.Singleton<Action>(Action.NewPull(new Direction(this.dir, this.agent_pos, this.new_pos), this.box, new Direction(this.box_relative_to_agent, this.box_pos, this.agent_pos)));
                 }
-                else if (this.matchValue != null && this.matchValue.Value.Tag == 3)
+                else if (this.matchValue != null && this.matchValue.Value.IsAgent)
                 {
                     PrintfModule.PrintFormatLineToTextWriter<Unit>(Console.Error, new PrintfFormat<Unit, TextWriter, Unit, Unit, Unit>("agent in the way"));
                     actions = SeqModule.Empty<Action>();
@@ -4164,8 +4164,8 @@ public static class Planning
     }
 
     /// <summary>
-    /// Last pull candidate when the box is north or south: step away from it. Tag 3 is South, so
-    /// the agent goes north (y - 1), and otherwise south.
+    /// Last pull candidate when the box is north or south: step away from it. A box to the south
+    /// sends the agent north (y - 1), and otherwise south.
     /// </summary>
     [Serializable]
     internal class VerticalPulls : FSharpFunc<Unit, IEnumerable<Action>>
@@ -4185,7 +4185,7 @@ public static class Planning
         }
         public override IEnumerable<Action> Invoke(Unit unitVar)
         {
-            if (this.box_relative_to_agent.Tag == 3)
+            if (this.box_relative_to_agent.IsSouth)
             {
                 return PullInDirection(this.agent_pos, this.box_pos, this.box, this.lvl_state, this.box_relative_to_agent, CompassDir.North, new Position(0, -1));
             }
@@ -4222,8 +4222,8 @@ public static class Planning
     }
 
     /// <summary>
-    /// Last pull candidate when the box is west or east: step away from it. Tag 1 is East, so the
-    /// agent goes west (-1), and otherwise east.
+    /// Last pull candidate when the box is west or east: step away from it. A box to the east
+    /// sends the agent west (-1), and otherwise east.
     /// </summary>
     [Serializable]
     internal class HorizontalPulls : FSharpFunc<Unit, IEnumerable<Action>>
@@ -4243,7 +4243,7 @@ public static class Planning
         }
         public override IEnumerable<Action> Invoke(Unit unitVar)
         {
-            if (this.box_relative_to_agent.Tag == 1)
+            if (this.box_relative_to_agent.IsEast)
             {
                 return PullInDirection(this.agent_pos, this.box_pos, this.box, this.lvl_state, this.box_relative_to_agent, CompassDir.West, new Position(-1, 0));
             }
@@ -4520,7 +4520,7 @@ public static class Planning
                         default:
                         {
                             Position target;
-                            if (this.neighbor.Tag == 1)
+                            if (this.neighbor.IsGoal)
                             {
                                 target = ((NeighborCell.Goal)this.neighbor).item1;
                             }
