@@ -1825,17 +1825,15 @@ public static class Planning
             LevelState levelState = y as LevelState;
             if (levelState != null)
             {
-                LevelState levelState2 = levelState;
-                if (levelState2.agentList.Equals(this.agentList, LanguagePrimitives.GenericEqualityComparer))
+                if (levelState.agentList.Equals(this.agentList, LanguagePrimitives.GenericEqualityComparer))
                 {
-                    return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpSet<Tuple<Position, char>>>(levelState2.boxSet, this.boxSet);
+                    return LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<FSharpSet<Tuple<Position, char>>>(levelState.boxSet, this.boxSet);
                 }
                 return false;
             }
             else
             {
-                ArgumentException ex = new ArgumentException("cannot compare for equals", "y");
-                throw ex;
+                throw new ArgumentException("cannot compare for equals", "y");
             }
         }
         /// <summary>
@@ -1843,7 +1841,7 @@ public static class Planning
         /// </summary>
         public override int GetHashCode()
         {
-            return (1207 + ((object)this.agentList).GetHashCode()) * 17 + ((object)this.boxSet).GetHashCode();
+            return (1207 + this.agentList.GetHashCode()) * 17 + this.boxSet.GetHashCode();
         }
         /// <summary>
         /// Renders the grid as characters for debugging. See LevelRenderer for the symbols.
@@ -3442,9 +3440,7 @@ public static class Planning
         }
         public override bool Invoke(Tuple<Position, char> tupledArg)
         {
-            Position item = tupledArg.Item1;
-            char item2 = tupledArg.Item2;
-            return item.Equals(this.pos, LanguagePrimitives.GenericEqualityComparer);
+            return tupledArg.Item1.Equals(this.pos, LanguagePrimitives.GenericEqualityComparer);
         }
     }
 
@@ -3463,8 +3459,7 @@ public static class Planning
         }
         public override FSharpOption<Tuple<Position, char>> Invoke(Unit unitVar)
         {
-            FSharpSet<Tuple<Position, char>> boxPositions = this.lvl.boxSet;
-            return SeqModule.TryFind<Tuple<Position, char>>(new MatchesPositionPredicate(this.pos), boxPositions);
+            return SeqModule.TryFind<Tuple<Position, char>>(new MatchesPositionPredicate(this.pos), this.lvl.boxSet);
         }
     }
 
@@ -3478,9 +3473,7 @@ public static class Planning
         }
         public override bool Invoke(Tuple<Position, int> tupledArg)
         {
-            Position item = tupledArg.Item1;
-            int item2 = tupledArg.Item2;
-            return item.Equals(this.pos, LanguagePrimitives.GenericEqualityComparer);
+            return tupledArg.Item1.Equals(this.pos, LanguagePrimitives.GenericEqualityComparer);
         }
     }
 
@@ -3499,8 +3492,7 @@ public static class Planning
         }
         public override FSharpOption<Tuple<Position, int>> Invoke(Unit unitVar)
         {
-            FSharpList<Tuple<Position, int>> agentPositions = this.lvl.agentList;
-            return SeqModule.TryFind<Tuple<Position, int>>(new AgentPositionMatch(this.pos), agentPositions);
+            return SeqModule.TryFind<Tuple<Position, int>>(new AgentPositionMatch(this.pos), this.lvl.agentList);
         }
     }
 
@@ -3738,20 +3730,7 @@ public static class Planning
         }
         public override bool Invoke(Tuple<Position, char> b)
         {
-            Position fromPos = this.box_dir.fromPos;
-            Tuple<Position, char> tuple = new Tuple<Position, char>(fromPos, this.box);
-            Position item = b.Item1;
-            char item2 = b.Item2;
-            bool flag;
-            if (item.Equals(fromPos, LanguagePrimitives.GenericEqualityComparer))
-            {
-                flag = (item2 == this.box);
-            }
-            else
-            {
-                flag = false;
-            }
-            return !flag;
+            return !(b.Item1.Equals(this.box_dir.fromPos, LanguagePrimitives.GenericEqualityComparer) && b.Item2 == this.box);
         }
     }
 
@@ -4793,9 +4772,7 @@ public static class Planning
         }
         public override bool Invoke(Tuple<Position, char> tupledArg)
         {
-            Position item = tupledArg.Item1;
-            char item2 = tupledArg.Item2;
-            return item2 == this.goal.Item2;
+            return tupledArg.Item2 == this.goal.Item2;
         }
     }
 
@@ -4863,13 +4840,10 @@ public static class Planning
         }
         public override Tuple<Node, int> Invoke(Tuple<bool, int, int, LevelState, Action> tupledArg)
         {
-            bool item = tupledArg.Item1;
-            int item2 = tupledArg.Item2;
-            int item3 = tupledArg.Item3;
-            LevelState item4 = tupledArg.Item4;
-            Action item5 = tupledArg.Item5;
-            int item6 = this.strategy.Invoke(new Tuple<int, int>(item2, this.heuristic.Invoke(item4)));
-            return new Tuple<Node, int>(new Node(item4, FSharpOption<Tuple<Node, Action>>.Some(new Tuple<Node, Action>(this.current, item5)), item2, item6), item6);
+            int g = tupledArg.Item2;
+            LevelState state = tupledArg.Item4;
+            int f = this.strategy.Invoke(new Tuple<int, int>(g, this.heuristic.Invoke(state)));
+            return new Tuple<Node, int>(new Node(state, FSharpOption<Tuple<Node, Action>>.Some(new Tuple<Node, Action>(this.current, tupledArg.Item5)), g, f), f);
         }
     }
 
@@ -4885,18 +4859,13 @@ public static class Planning
         }
         public override bool Invoke(Tuple<bool, int, int, LevelState, Action> tupledArg)
         {
-            bool item = tupledArg.Item1;
-            int item2 = tupledArg.Item2;
-            int item3 = tupledArg.Item3;
-            LevelState item4 = tupledArg.Item4;
-            Action item5 = tupledArg.Item5;
-            if (!item)
+            if (!tupledArg.Item1)
             {
                 return true;
             }
             else
             {
-                return item2 < item3;
+                return tupledArg.Item2 < tupledArg.Item3;
             }
         }
     }
@@ -4918,13 +4887,9 @@ public static class Planning
         }
         public override Tuple<bool, int, int, LevelState, Action> Invoke(Tuple<LevelState, Action> tupledArg)
         {
-            LevelState item = tupledArg.Item1;
-            Action item2 = tupledArg.Item2;
-            int num = this.current.gScore + 1;
-            Tuple<bool, int> tuple;
-            int item3 = 0;
-            tuple = new Tuple<bool, int>(this.g_scores.TryGetValue(item, out item3), item3);
-            return new Tuple<bool, int, int, LevelState, Action>(tuple.Item1, num, tuple.Item2, item, item2);
+            LevelState state = tupledArg.Item1;
+            bool seen = this.g_scores.TryGetValue(state, out int recordedG);
+            return new Tuple<bool, int, int, LevelState, Action>(seen, this.current.gScore + 1, recordedG, state, tupledArg.Item2);
         }
     }
 
@@ -4942,9 +4907,7 @@ public static class Planning
         }
         public override Unit Invoke(Tuple<Node, int> tupledArg)
         {
-            Node item = tupledArg.Item1;
-            int item2 = tupledArg.Item2;
-            this.openset.Enqueue(item2, item);
+            this.openset.Enqueue(tupledArg.Item2, tupledArg.Item1);
             return null;
         }
     }

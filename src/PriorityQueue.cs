@@ -20,9 +20,7 @@ public static class PriorityQueue
         public void Enqueue(int key, T value)
         {
             count++;
-            var lookup = new Tuple<bool, List<T>>(Queue.TryGetValue(key, out var existing), existing);
-            var list = lookup.Item2;
-            if (lookup.Item1)
+            if (Queue.TryGetValue(key, out var list))
             {
                 list.Add(value);
                 return;
@@ -43,7 +41,7 @@ public static class PriorityQueue
             // the queue.
             if (first.Value.Count <= 1)
             {
-                var removed = Queue.Remove(first.Key);
+                Queue.Remove(first.Key);
             }
             else
             {
