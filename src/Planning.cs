@@ -330,40 +330,23 @@ public static class Planning
             {
                 if (obj != null)
                 {
-                    int num;
-                    IComparer genericComparer = LanguagePrimitives.GenericComparer;
-                    int num2 = this.xCoord;
-                    int num3 = obj.xCoord;
-                    int item;
-                    if (num2 < num3)
+                    if (this.xCoord < obj.xCoord)
                     {
-                        item = -1;
+                        return -1;
+                    }
+                    else if (this.xCoord > obj.xCoord)
+                    {
+                        return 1;
                     }
                     else
                     {
-                        item = ((num2 > num3) ? 1 : 0);
-                    }
-                    num = item;
-                    if (num < 0)
-                    {
-                        return num;
-                    }
-                    else if (num > 0)
-                    {
-                        return num;
-                    }
-                    else
-                    {
-                        genericComparer = LanguagePrimitives.GenericComparer;
-                        num2 = this.yCoord;
-                        num3 = obj.yCoord;
-                        if (num2 < num3)
+                        if (this.yCoord < obj.yCoord)
                         {
                             return -1;
                         }
                         else
                         {
-                            return ((num2 > num3) ? 1 : 0);
+                            return ((this.yCoord > obj.yCoord) ? 1 : 0);
                         }
                     }
                 }
@@ -390,46 +373,31 @@ public static class Planning
             Position position = (Position)obj;
             if (this != null)
             {
-                if ((Position)obj != null)
+                if (position != null)
                 {
-                    int num;
-                    int num2 = this.xCoord;
-                    int num3 = position.xCoord;
-                    int item;
-                    if (num2 < num3)
+                    if (this.xCoord < position.xCoord)
                     {
-                        item = -1;
+                        return -1;
+                    }
+                    else if (this.xCoord > position.xCoord)
+                    {
+                        return 1;
                     }
                     else
                     {
-                        item = ((num2 > num3) ? 1 : 0);
-                    }
-                    num = item;
-                    if (num < 0)
-                    {
-                        return num;
-                    }
-                    else if (num > 0)
-                    {
-                        return num;
-                    }
-                    else
-                    {
-                        num2 = this.yCoord;
-                        num3 = position.yCoord;
-                        if (num2 < num3)
+                        if (this.yCoord < position.yCoord)
                         {
                             return -1;
                         }
                         else
                         {
-                            return ((num2 > num3) ? 1 : 0);
+                            return ((this.yCoord > position.yCoord) ? 1 : 0);
                         }
                     }
                 }
                 return 1;
             }
-            else if ((Position)obj != null)
+            else if (position != null)
             {
                 return -1;
             }
@@ -467,25 +435,12 @@ public static class Planning
         {
             if (this != null)
             {
-                bool flag;
                 if (obj is Position)
                 {
-                    flag = (this.xCoord == ((Position)obj).xCoord);
+                    Position position = (Position)obj;
+                    return this.xCoord == position.xCoord && this.yCoord == position.yCoord;
                 }
-                else
-                {
-                    flag = false;
-                }
-                bool flag2;
-                if (flag)
-                {
-                    flag2 = (this.yCoord == ((Position)obj).yCoord);
-                }
-                else
-                {
-                    flag2 = false;
-                }
-                return flag2;
+                return false;
             }
             else
             {
@@ -519,27 +474,9 @@ public static class Planning
         {
             if (this != null)
             {
-                if ((Position)obj != null)
+                if (obj != null)
                 {
-                    bool flag;
-                    if (this.xCoord == obj.xCoord)
-                    {
-                        flag = (this.yCoord == obj.yCoord);
-                    }
-                    else
-                    {
-                        flag = false;
-                    }
-                    bool flag2;
-                    if (flag)
-                    {
-                        flag2 = true;
-                    }
-                    else
-                    {
-                        flag2 = false;
-                    }
-                    return flag2;
+                    return this.xCoord == obj.xCoord && this.yCoord == obj.yCoord;
                 }
                 return false;
             }
@@ -735,20 +672,18 @@ public static class Planning
             [global::System.Diagnostics.DebuggerNonUserCode]
             get
             {
-                int num;
                 if (this is Cell.Goal)
                 {
-                    num = 2;
+                    return 2;
                 }
                 else if (this is Cell._Square)
                 {
-                    num = 1;
+                    return 1;
                 }
                 else
                 {
-                    num = 0;
+                    return 0;
                 }
-                return num;
             }
         }
         [SpecialName]
@@ -767,52 +702,23 @@ public static class Planning
             {
                 if (obj != null)
                 {
-                    int num;
-                    if (this is Cell.Goal)
+                    int tag = this.Tag;
+                    int otherTag = obj.Tag;
+                    if (tag != otherTag)
                     {
-                        num = 2;
-                    }
-                    else if (this is Cell._Square)
-                    {
-                        num = 1;
-                    }
-                    else
-                    {
-                        num = 0;
-                    }
-                    int num2 = num;
-                    int num3;
-                    if (obj is Cell.Goal)
-                    {
-                        num3 = 2;
-                    }
-                    else if (obj is Cell._Square)
-                    {
-                        num3 = 1;
-                    }
-                    else
-                    {
-                        num3 = 0;
-                    }
-                    int num4 = num3;
-                    if (num2 != num4)
-                    {
-                        return num2 - num4;
+                        return tag - otherTag;
                     }
                     if (this is Cell.Goal)
                     {
                         Cell.Goal goal = (Cell.Goal)this;
                         Cell.Goal goal2 = (Cell.Goal)obj;
-                        IComparer genericComparer = LanguagePrimitives.GenericComparer;
-                        char item = goal.item;
-                        char item2 = goal2.item;
-                        if (item < item2)
+                        if (goal.item < goal2.item)
                         {
                             return -1;
                         }
                         else
                         {
-                            return ((item > item2) ? 1 : 0);
+                            return ((goal.item > goal2.item) ? 1 : 0);
                         }
                     }
                     return 0;
@@ -837,60 +743,32 @@ public static class Planning
             Cell cell = (Cell)obj;
             if (this != null)
             {
-                if ((Cell)obj != null)
+                if (cell != null)
                 {
-                    int num;
-                    if (this is Cell.Goal)
+                    int tag = this.Tag;
+                    int otherTag = cell.Tag;
+                    if (tag != otherTag)
                     {
-                        num = 2;
-                    }
-                    else if (this is Cell._Square)
-                    {
-                        num = 1;
-                    }
-                    else
-                    {
-                        num = 0;
-                    }
-                    int num2 = num;
-                    int num3;
-                    if (cell is Cell.Goal)
-                    {
-                        num3 = 2;
-                    }
-                    else if (cell is Cell._Square)
-                    {
-                        num3 = 1;
-                    }
-                    else
-                    {
-                        num3 = 0;
-                    }
-                    int num4 = num3;
-                    if (num2 != num4)
-                    {
-                        return num2 - num4;
+                        return tag - otherTag;
                     }
                     if (this is Cell.Goal)
                     {
                         Cell.Goal goal = (Cell.Goal)this;
                         Cell.Goal goal2 = (Cell.Goal)cell;
-                        char item = goal.item;
-                        char item2 = goal2.item;
-                        if (item < item2)
+                        if (goal.item < goal2.item)
                         {
                             return -1;
                         }
                         else
                         {
-                            return ((item > item2) ? 1 : 0);
+                            return ((goal.item > goal2.item) ? 1 : 0);
                         }
                     }
                     return 0;
                 }
                 return 1;
             }
-            else if ((Cell)obj != null)
+            else if (cell != null)
             {
                 return -1;
             }
@@ -907,20 +785,17 @@ public static class Planning
             if (this != null)
             {
                 int num = 0;
-                Cell cell = this;
-                if (cell is Cell._Square)
+                if (this is Cell._Square)
                 {
-                    num = 1;
-                    return num;
+                    return 1;
                 }
-                if (cell is Cell.Goal)
+                if (this is Cell.Goal)
                 {
                     Cell.Goal goal = (Cell.Goal)this;
                     num = 2;
                     return -1640531527 + (LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<char>(comp, goal.item) + ((num << 6) + (num >> 2)));
                 }
-                num = 0;
-                return num;
+                return 0;
             }
             return 0;
         }
@@ -938,35 +813,9 @@ public static class Planning
                 if (obj is Cell)
                 {
                     Cell cell = (Cell)obj;
-                    int num;
-                    if (this is Cell.Goal)
-                    {
-                        num = 2;
-                    }
-                    else if (this is Cell._Square)
-                    {
-                        num = 1;
-                    }
-                    else
-                    {
-                        num = 0;
-                    }
-                    int num2 = num;
-                    int num3;
-                    if (cell is Cell.Goal)
-                    {
-                        num3 = 2;
-                    }
-                    else if (cell is Cell._Square)
-                    {
-                        num3 = 1;
-                    }
-                    else
-                    {
-                        num3 = 0;
-                    }
-                    int num4 = num3;
-                    if (num2 != num4)
+                    int tag = this.Tag;
+                    int otherTag = cell.Tag;
+                    if (tag != otherTag)
                     {
                         return false;
                     }
@@ -991,35 +840,9 @@ public static class Planning
             {
                 if (obj != null)
                 {
-                    int num;
-                    if (this is Cell.Goal)
-                    {
-                        num = 2;
-                    }
-                    else if (this is Cell._Square)
-                    {
-                        num = 1;
-                    }
-                    else
-                    {
-                        num = 0;
-                    }
-                    int num2 = num;
-                    int num3;
-                    if (obj is Cell.Goal)
-                    {
-                        num3 = 2;
-                    }
-                    else if (obj is Cell._Square)
-                    {
-                        num3 = 1;
-                    }
-                    else
-                    {
-                        num3 = 0;
-                    }
-                    int num4 = num3;
-                    if (num2 != num4)
+                    int tag = this.Tag;
+                    int otherTag = obj.Tag;
+                    if (tag != otherTag)
                     {
                         return false;
                     }
