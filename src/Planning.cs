@@ -1975,42 +1975,18 @@ public static class Planning
             {
                 if (obj != null)
                 {
-                    int num;
                     IComparer genericComparer = LanguagePrimitives.GenericComparer;
-                    CompassDir compassDir = this.compassDir;
-                    CompassDir compassDir2 = obj.compassDir;
-                    num = compassDir.CompareTo(compassDir2, genericComparer);
-                    if (num < 0)
+                    int num = this.compassDir.CompareTo(obj.compassDir, genericComparer);
+                    if (num != 0)
                     {
                         return num;
                     }
-                    else if (num > 0)
+                    num = this.fromPos.CompareTo(obj.fromPos, genericComparer);
+                    if (num != 0)
                     {
                         return num;
                     }
-                    else
-                    {
-                        genericComparer = LanguagePrimitives.GenericComparer;
-                        int num2;
-                        Position position = this.fromPos;
-                        Position position2 = obj.fromPos;
-                        num2 = position.CompareTo(position2, genericComparer);
-                        if (num2 < 0)
-                        {
-                            return num2;
-                        }
-                        else if (num2 > 0)
-                        {
-                            return num2;
-                        }
-                        else
-                        {
-                            genericComparer = LanguagePrimitives.GenericComparer;
-                            position = this.toPos;
-                            position2 = obj.toPos;
-                            return position.CompareTo(position2, genericComparer);
-                        }
-                    }
+                    return this.toPos.CompareTo(obj.toPos, genericComparer);
                 }
                 return 1;
             }
@@ -2032,45 +2008,23 @@ public static class Planning
             Direction direction = (Direction)obj;
             if (this != null)
             {
-                if ((Direction)obj != null)
+                if (direction != null)
                 {
-                    int num;
-                    CompassDir compassDir = this.compassDir;
-                    CompassDir compassDir2 = direction.compassDir;
-                    num = compassDir.CompareTo(compassDir2, comp);
-                    if (num < 0)
+                    int num = this.compassDir.CompareTo(direction.compassDir, comp);
+                    if (num != 0)
                     {
                         return num;
                     }
-                    else if (num > 0)
+                    num = this.fromPos.CompareTo(direction.fromPos, comp);
+                    if (num != 0)
                     {
                         return num;
                     }
-                    else
-                    {
-                        int num2;
-                        Position position = this.fromPos;
-                        Position position2 = direction.fromPos;
-                        num2 = position.CompareTo(position2, comp);
-                        if (num2 < 0)
-                        {
-                            return num2;
-                        }
-                        else if (num2 > 0)
-                        {
-                            return num2;
-                        }
-                        else
-                        {
-                            position = this.toPos;
-                            position2 = direction.toPos;
-                            return position.CompareTo(position2, comp);
-                        }
-                    }
+                    return this.toPos.CompareTo(direction.toPos, comp);
                 }
                 return 1;
             }
-            else if ((Direction)obj != null)
+            else if (direction != null)
             {
                 return -1;
             }
@@ -2107,31 +2061,7 @@ public static class Planning
                 if (obj is Direction)
                 {
                     Direction direction = (Direction)obj;
-                    CompassDir compassDir = this.compassDir;
-                    CompassDir compassDir2 = direction.compassDir;
-                    bool flag;
-                    if (compassDir.Equals(compassDir2, comp))
-                    {
-                        Position position = this.fromPos;
-                        Position position2 = direction.fromPos;
-                        flag = position.Equals(position2, comp);
-                    }
-                    else
-                    {
-                        flag = false;
-                    }
-                    bool flag2;
-                    if (flag)
-                    {
-                        Position position = this.toPos;
-                        Position position2 = direction.toPos;
-                        flag2 = position.Equals(position2, comp);
-                    }
-                    else
-                    {
-                        flag2 = false;
-                    }
-                    return flag2;
+                    return this.compassDir.Equals(direction.compassDir, comp) && this.fromPos.Equals(direction.fromPos, comp) && this.toPos.Equals(direction.toPos, comp);
                 }
                 return false;
             }
@@ -2146,25 +2076,7 @@ public static class Planning
             {
                 if (obj != null)
                 {
-                    bool flag = this.compassDir.Equals(obj.compassDir);
-                    bool flag2;
-                    if (flag)
-                    {
-                        flag = this.fromPos.Equals(obj.fromPos);
-                        if (flag)
-                        {
-                            flag2 = this.toPos.Equals(obj.toPos);
-                        }
-                        else
-                        {
-                            flag2 = false;
-                        }
-                    }
-                    else
-                    {
-                        flag2 = false;
-                    }
-                    return flag2;
+                    return this.compassDir.Equals(obj.compassDir) && this.fromPos.Equals(obj.fromPos) && this.toPos.Equals(obj.toPos);
                 }
                 return false;
             }
@@ -2472,20 +2384,18 @@ public static class Planning
             [global::System.Diagnostics.DebuggerNonUserCode]
             get
             {
-                int num;
                 if (this is Action.Pull)
                 {
-                    num = 2;
+                    return 2;
                 }
                 else if (this is Action.Push)
                 {
-                    num = 1;
+                    return 1;
                 }
                 else
                 {
-                    num = 0;
+                    return 0;
                 }
-                return num;
             }
         }
         [SpecialName]
@@ -2503,11 +2413,11 @@ public static class Planning
             {
                 if (obj != null)
                 {
-                    int num2 = this.Tag;
-                    int num4 = obj.Tag;
-                    if (num2 != num4)
+                    int tag = this.Tag;
+                    int otherTag = obj.Tag;
+                    if (tag != otherTag)
                     {
-                        return num2 - num4;
+                        return tag - otherTag;
                     }
                     IComparer genericComparer = LanguagePrimitives.GenericComparer;
                     Direction direction;
@@ -2529,25 +2439,13 @@ public static class Planning
                         }
                         else
                         {
-                            char item = push.item2;
-                            char item2 = push2.item2;
-                            int num6;
-                            if (item < item2)
+                            if (push.item2 < push2.item2)
                             {
-                                num6 = -1;
+                                return -1;
                             }
-                            else
+                            else if (push.item2 > push2.item2)
                             {
-                                num6 = ((item > item2) ? 1 : 0);
-                            }
-                            int num7 = num6;
-                            if (num7 < 0)
-                            {
-                                return num7;
-                            }
-                            else if (num7 > 0)
-                            {
-                                return num7;
+                                return 1;
                             }
                             else
                             {
@@ -2574,25 +2472,13 @@ public static class Planning
                         }
                         else
                         {
-                            char item = pull.item2;
-                            char item2 = pull2.item2;
-                            int num6;
-                            if (item < item2)
+                            if (pull.item2 < pull2.item2)
                             {
-                                num6 = -1;
+                                return -1;
                             }
-                            else
+                            else if (pull.item2 > pull2.item2)
                             {
-                                num6 = ((item > item2) ? 1 : 0);
-                            }
-                            int num7 = num6;
-                            if (num7 < 0)
-                            {
-                                return num7;
-                            }
-                            else if (num7 > 0)
-                            {
-                                return num7;
+                                return 1;
                             }
                             else
                             {
@@ -2628,13 +2514,13 @@ public static class Planning
             Action action = (Action)obj;
             if (this != null)
             {
-                if ((Action)obj != null)
+                if (action != null)
                 {
-                    int num2 = this.Tag;
-                    int num4 = action.Tag;
-                    if (num2 != num4)
+                    int tag = this.Tag;
+                    int otherTag = action.Tag;
+                    if (tag != otherTag)
                     {
-                        return num2 - num4;
+                        return tag - otherTag;
                     }
                     Direction direction;
                     Direction direction2;
@@ -2655,25 +2541,13 @@ public static class Planning
                         }
                         else
                         {
-                            char item = push.item2;
-                            char item2 = push2.item2;
-                            int num6;
-                            if (item < item2)
+                            if (push.item2 < push2.item2)
                             {
-                                num6 = -1;
+                                return -1;
                             }
-                            else
+                            else if (push.item2 > push2.item2)
                             {
-                                num6 = ((item > item2) ? 1 : 0);
-                            }
-                            int num7 = num6;
-                            if (num7 < 0)
-                            {
-                                return num7;
-                            }
-                            else if (num7 > 0)
-                            {
-                                return num7;
+                                return 1;
                             }
                             else
                             {
@@ -2700,25 +2574,13 @@ public static class Planning
                         }
                         else
                         {
-                            char item = pull.item2;
-                            char item2 = pull2.item2;
-                            int num6;
-                            if (item < item2)
+                            if (pull.item2 < pull2.item2)
                             {
-                                num6 = -1;
+                                return -1;
                             }
-                            else
+                            else if (pull.item2 > pull2.item2)
                             {
-                                num6 = ((item > item2) ? 1 : 0);
-                            }
-                            int num7 = num6;
-                            if (num7 < 0)
-                            {
-                                return num7;
-                            }
-                            else if (num7 > 0)
-                            {
-                                return num7;
+                                return 1;
                             }
                             else
                             {
@@ -2736,7 +2598,7 @@ public static class Planning
                 }
                 return 1;
             }
-            else if ((Action)obj != null)
+            else if (action != null)
             {
                 return -1;
             }
@@ -2786,9 +2648,9 @@ public static class Planning
                 if (obj is Action)
                 {
                     Action action = (Action)obj;
-                    int num2 = this.Tag;
-                    int num4 = action.Tag;
-                    if (num2 != num4)
+                    int tag = this.Tag;
+                    int otherTag = action.Tag;
+                    if (tag != otherTag)
                     {
                         return false;
                     }
@@ -2800,25 +2662,16 @@ public static class Planning
                         Action.Push push2 = (Action.Push)action;
                         direction = push.item1;
                         direction2 = push2.item1;
-                        bool flag;
                         if (direction.Equals(direction2, comp))
                         {
                             if (push.item2 == push2.item2)
                             {
                                 direction = push.item3;
                                 direction2 = push2.item3;
-                                flag = direction.Equals(direction2, comp);
-                            }
-                            else
-                            {
-                                flag = false;
+                                return direction.Equals(direction2, comp);
                             }
                         }
-                        else
-                        {
-                            flag = false;
-                        }
-                        return flag;
+                        return false;
                     }
                     if (this is Action.Pull)
                     {
@@ -2826,25 +2679,16 @@ public static class Planning
                         Action.Pull pull2 = (Action.Pull)action;
                         direction = pull.item1;
                         direction2 = pull2.item1;
-                        bool flag2;
                         if (direction.Equals(direction2, comp))
                         {
                             if (pull.item2 == pull2.item2)
                             {
                                 direction = pull.item3;
                                 direction2 = pull2.item3;
-                                flag2 = direction.Equals(direction2, comp);
-                            }
-                            else
-                            {
-                                flag2 = false;
+                                return direction.Equals(direction2, comp);
                             }
                         }
-                        else
-                        {
-                            flag2 = false;
-                        }
-                        return flag2;
+                        return false;
                     }
                     Action.Move move = (Action.Move)this;
                     Action.Move move2 = (Action.Move)action;
@@ -2887,9 +2731,9 @@ public static class Planning
             {
                 if (obj != null)
                 {
-                    int num2 = this.Tag;
-                    int num4 = obj.Tag;
-                    if (num2 != num4)
+                    int tag = this.Tag;
+                    int otherTag = obj.Tag;
+                    if (tag != otherTag)
                     {
                         return false;
                     }
@@ -2897,45 +2741,27 @@ public static class Planning
                     {
                         Action.Push push = (Action.Push)this;
                         Action.Push push2 = (Action.Push)obj;
-                        bool flag;
                         if (push.item1.Equals(push2.item1))
                         {
                             if (push.item2 == push2.item2)
                             {
-                                flag = push.item3.Equals(push2.item3);
-                            }
-                            else
-                            {
-                                flag = false;
+                                return push.item3.Equals(push2.item3);
                             }
                         }
-                        else
-                        {
-                            flag = false;
-                        }
-                        return flag;
+                        return false;
                     }
                     if (this is Action.Pull)
                     {
                         Action.Pull pull = (Action.Pull)this;
                         Action.Pull pull2 = (Action.Pull)obj;
-                        bool flag2;
                         if (pull.item1.Equals(pull2.item1))
                         {
                             if (pull.item2 == pull2.item2)
                             {
-                                flag2 = pull.item3.Equals(pull2.item3);
-                            }
-                            else
-                            {
-                                flag2 = false;
+                                return pull.item3.Equals(pull2.item3);
                             }
                         }
-                        else
-                        {
-                            flag2 = false;
-                        }
-                        return flag2;
+                        return false;
                     }
                     Action.Move move = (Action.Move)this;
                     Action.Move move2 = (Action.Move)obj;
