@@ -1310,7 +1310,7 @@ public static class Planning
             NeighborCell neighborCell = (NeighborCell)obj;
             if (this != null)
             {
-                if ((NeighborCell)obj != null)
+                if (neighborCell != null)
                 {
                     int num = this._tag;
                     int num2 = neighborCell._tag;
@@ -1381,7 +1381,7 @@ public static class Planning
                 }
                 return 1;
             }
-            else if ((NeighborCell)obj != null)
+            else if (neighborCell != null)
             {
                 return -1;
             }
@@ -1816,7 +1816,7 @@ public static class Planning
             CompassDir compassDir = (CompassDir)obj;
             if (this != null)
             {
-                if ((CompassDir)obj != null)
+                if (compassDir != null)
                 {
                     int num = this._tag;
                     int num2 = compassDir._tag;
@@ -1828,7 +1828,7 @@ public static class Planning
                 }
                 return 1;
             }
-            else if ((CompassDir)obj != null)
+            else if (compassDir != null)
             {
                 return -1;
             }
